@@ -1,0 +1,7 @@
+namespace Dorvitec.Generic
+{
+    public class GenericObject
+    {
+        public static bool IsOffline;
+    }
+}
