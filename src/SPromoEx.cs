@@ -106,7 +106,7 @@ namespace Dorvitec.LocalBusiness.Online
                                                 AND EXISTS(SELECT 1 FROM LocalCheck
                                                             WHERE (Dealed IS NULL OR Dealed=0) AND CheckID=A.CheckID
                                                                 AND CheckDate>='{0}' AND CheckDate<='{1}' AND Vip_Card=?)
-                        ", beginDate.ToString("yyyy-MM-dd 00:00:00"), endDate.ToString("yyyy-MM-dd 00:00:00"));
+                        ", beginDate.ToString("yyyy-MM-dd 00:00:00"), endDate.ToString("yyyy-MM-dd 23:59:59"));
                 DbParameter spromoPara = fact.CreateParameter();
                 spromoPara.Value = spromoID ?? string.Empty;
                 DbParameter vipPara = fact.CreateParameter();

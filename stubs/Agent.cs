@@ -48,13 +48,13 @@ namespace Torvoza.Fgs.Agent
 
         public static int GetCheckCount(string spromoID, string vip, DateTime beginDate, DateTime endDate)
         {
-            return CheckRows(spromoID, vip, beginDate.Date, endDate.Date.AddTicks(1)).Length;
+            return CheckRows(spromoID, vip, beginDate.Date, endDate.Date.AddDays(1)).Length;
         }
 
         public static int GetCheckQuantity(string spromoID, string vip, DateTime beginDate, DateTime endDate)
         {
             int quantity = 0;
-            foreach (DataRow row in CheckRows(spromoID, vip, beginDate.Date, endDate.Date.AddTicks(1)))
+            foreach (DataRow row in CheckRows(spromoID, vip, beginDate.Date, endDate.Date.AddDays(1)))
             {
                 quantity += (int)row["Quantity"];
             }

@@ -52,7 +52,7 @@ namespace Dorvitec.LocalBusiness.Online.Tests
         [Fact]
         public void GetCheckQuantityExSumsUploadedQuantity()
         {
-            checks.Rows.Add("S1", "V1", end, 2);
+            checks.Rows.Add("S1", "V1", end.AddHours(9), 2);
             Assert.Equal(2, SPromoEx.GetCheckQuantityEx(null, null, "S1", "V1", begin, end, null));
         }
 
@@ -105,7 +105,7 @@ namespace Dorvitec.LocalBusiness.Online.Tests
             using (DbCommand cmd = cnn.CreateCommand())
             {
                 cmd.CommandText = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "LocalCheck.sql")) + @"
-INSERT INTO LocalCheck VALUES ('C1', '2026-03-01 09:00:00', 'V1', NULL), ('C2', '2026-03-10 09:00:00', 'V1', 0),
+INSERT INTO LocalCheck VALUES ('C1', '2026-03-01 09:00:00', 'V1', NULL), ('C2', '2026-03-31 09:00:00', 'V1', 0),
     ('C3', '2026-03-10 09:00:00', 'V1', 1), ('C4', '2026-03-10 09:00:00', 'V2', 0), ('C5', '2026-04-01 09:00:00', 'V1', 0),
     ('C6', '2026-03-10 09:00:00', 'V1', 0);
 INSERT INTO CheckSPromoEx VALUES ('C1', 'S1'), ('C2', 'S1'), ('C3', 'S1'), ('C4', 'S1'), ('C5', 'S1'), ('C6', 'S2');";
