@@ -26,11 +26,11 @@ namespace Dorvitec.LocalBusiness.Online
             bool r = false;
             // Quotes are doubled because the ID is pasted into the filter text. A null ID becomes
             // an empty string.
-            DataTable dt = Torvoza.Fgs.Agent.Generic.GetTableData("SPromoEx", "ISNULL(Cancel,0) AS Cancel", " AND SPromoID = '" + (spromoID ?? string.Empty).Replace("'", "''") + "'").Tables[0];
+            DataTable dt = CARD.Generic.GetTableData("SPromoEx", "ISNULL(Cancel,0) AS Cancel", " AND SPromoID = '" + (spromoID ?? string.Empty).Replace("'", "''") + "'").Tables[0];
             // No matching row, or more than one, is treated the same as not cancelled.
             if (dt.Rows.Count == 1)
             {
-                r = Torvoza.Core.ConvertService.ConvertToBool(dt.Rows[0]["Cancel"]);
+                r = ConvertService.ConvertToBool(dt.Rows[0]["Cancel"]);
                 return r;
             }
             else
@@ -144,7 +144,7 @@ namespace Dorvitec.LocalBusiness.Online
             }
             // Rounds to 2 places with .NET's default banker's rounding, e.g. 12.345 becomes 12.34.
             // Gift statuses ("赠送", "赠送退货") skip the lookup, so they always return 0.
-            BalancePrice = System.Math.Round(BalancePrice, 2);
+            BalancePrice = Math.Round(BalancePrice, 2);
             return BalancePrice;
         }
     }
