@@ -23,20 +23,15 @@ namespace Dorvitec.LocalBusiness.Online
             {
                 return false;
             }
-            bool r = false;
             // Quotes are doubled because the ID is pasted into the filter text. A null ID becomes
             // an empty string.
             DataTable dt = CARD.Generic.GetTableData("SPromoEx", "ISNULL(Cancel,0) AS Cancel", " AND SPromoID = '" + (spromoID ?? string.Empty).Replace("'", "''") + "'").Tables[0];
             // No matching row, or more than one, is treated the same as not cancelled.
             if (dt.Rows.Count == 1)
             {
-                r = ConvertService.ConvertToBool(dt.Rows[0]["Cancel"]);
-                return r;
+                return ConvertService.ConvertToBool(dt.Rows[0]["Cancel"]);
             }
-            else
-            {
-                return r;
-            }
+            return false;
         }
 
         /// <summary>
@@ -144,8 +139,7 @@ namespace Dorvitec.LocalBusiness.Online
             }
             // Rounds to 2 places with .NET's default banker's rounding, e.g. 12.345 becomes 12.34.
             // Gift statuses ("赠送", "赠送退货") skip the lookup, so they always return 0.
-            BalancePrice = Math.Round(BalancePrice, 2);
-            return BalancePrice;
+            return Math.Round(BalancePrice, 2);
         }
     }
 }
